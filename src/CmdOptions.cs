@@ -265,8 +265,8 @@ namespace WELNEVEL.NAVIS.BugReporter
                 switch (ProtocolTypeAsEnum)
                 {
                     case ProtocolTypes.EmailClient:     p = new EmailClientParams(Recipients.ToArray(), Subject); break;
-                    case ProtocolTypes.Email:           p = new EmailParams(Host, Port, From, Recipients.ToArray(), Subject); break;
-                    case ProtocolTypes.RedmineRest:     p = new RedmineRestParams(Url, ProjectIdentifier, TrackerName, AccountName, AccountPasswd, Subject, OSVersion, AppVersion, LicenceId); break;
+                    case ProtocolTypes.Email:           p = new EmailParams(Host, Port, From, Recipients.ToArray(), Subject) { AccountName = AccountName, AccountPasswd = AccountPasswd }; break;
+                    case ProtocolTypes.RedmineRest:     p = new RedmineRestParams(Url, ProjectIdentifier, TrackerName, AccountName, AccountPasswd, Subject, OSVersion, AppVersion, LicenceId) { Description = Description }; break;
                     default: throw new NotSupportedException(string.Format("The protocol is not supported: '{0}'", ProtocolType));
                 }
 
