@@ -5,6 +5,8 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
+using System.Text;
+using Newtonsoft.Json.Linq;
 
 namespace WELNEVEL.NAVIS.BugReporter
 {
@@ -25,6 +27,7 @@ namespace WELNEVEL.NAVIS.BugReporter
             {
                 case ProtocolTypes.Email:           SendEmail((EmailParams)protocol, options.Description, attachment); break;
                 case ProtocolTypes.EmailClient:     OpenEmailClient((EmailClientParams)protocol, options.Description, attachment); break;
+                case ProtocolTypes.RedmineRest:     CreateRedmineIssue((RedmineRestParams)protocol, attachment); break;
             }
         }
 
@@ -86,6 +89,48 @@ namespace WELNEVEL.NAVIS.BugReporter
                 Uri.EscapeDataString(emailClient.Subject ?? string.Empty), Uri.EscapeDataString(body ?? string.Empty));
 
             Process.Start(new ProcessStartInfo(link) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Creates the issue through Redmine's REST API, after uploading the zip for its token.
+        /// </summary>
+        private static void CreateRedmineIssue(RedmineRestParams redmine, string attachment)
+        {
+            var issue = new JObject(
+                new JProperty("project_id", redmine.ProjectIdentifier),
+                new JProperty("tracker_id", redmine.TrackerName),
+                new JProperty("subject", redmine.Subject),
+                new JProperty("description", redmine.Description + Line("Application version", redmine.AppVersion)
+                    + Line("OS version", redmine.OSVersion) + Line("Licence id", redmine.LicenceId)));
+
+            if (attachment != null)
+            {
+                string name = Path.GetFileName(attachment);
+                var upload = JObject.Parse(Post(redmine, string.Format("uploads.json?filename={0}", Uri.EscapeDataString(name)),
+                    "application/octet-stream", File.ReadAllBytes(attachment)));
+                issue["uploads"] = new JArray(new JObject(new JProperty("token", upload["upload"]["token"]),
+                    new JProperty("filename", name), new JProperty("content_type", "application/zip")));
+            }
+
+            Post(redmine, "issues.json", "application/json", Encoding.UTF8.GetBytes(new JObject(new JProperty("issue", issue)).ToString()));
+        }
+
+        private static string Line(string name, string value)
+        {
+            return value != null ? string.Format("\n{0}: {1}", name, value) : string.Empty;
+        }
+
+        /// <summary>
+        /// POSTs data to the path under --url, with basic authentication of --name/--passwd, and returns the answer.
+        /// </summary>
+        private static string Post(RedmineRestParams redmine, string path, string contentType, byte[] data)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = contentType;
+                client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(redmine.Login + ":" + redmine.Passwd));
+                return Encoding.UTF8.GetString(client.UploadData(string.Format("{0}/{1}", redmine.Url.TrimEnd('/'), path), data));
+            }
         }
     }
 }
