@@ -17,6 +17,7 @@ namespace WELNEVEL.NAVIS.BugReporter
     {
         /// <summary>
         /// Sends the description of options through options.Protocol, with the files of --include less --exclude in one zip.
+        /// options.Protocol throws NotSupportedException for a type without a sender here (Http), so the switch has no other case.
         /// </summary>
         public static void Send(CmdOptions options)
         {
