@@ -146,7 +146,7 @@ namespace WELNEVEL.NAVIS.BugReporter
                 args += SubjectAsArgument;
                 args += RecipientsAsArgument;
                 args += ServiceAsArgument;
-                args += AccountNametAsArgument;
+                args += AccountNameAsArgument;
                 args += AccountPasswdAsArgument;
                 args += FromAsArgument;
                 args += HostAsArgument;
@@ -195,7 +195,7 @@ namespace WELNEVEL.NAVIS.BugReporter
         public string ServiceAsArgument                  
         { get { return Service           != null ? (string.Format("--{0}=\"{1}\" ", SERVICE             , Service)):  string.Empty; } }
 
-        public string AccountNametAsArgument                  
+        public string AccountNameAsArgument                  
         { get { return AccountName       != null ? (string.Format("--{0}=\"{1}\" ", NAME                , AccountName)):  string.Empty; } }
 
         public string AccountPasswdAsArgument              
