@@ -202,7 +202,7 @@ namespace WELNEVEL.NAVIS.BugReporter
         { get { return AccountPasswd     != null ? (string.Format("--{0}=\"{1}\" ", PASSWD              , AccountPasswd)):  string.Empty; } }
 
         public string ItemsAsArgument              
-        { get { return (Items != null)           ? string.Join(" ", Items.Select(i => (char)'"'+ i + (char)'"')):        string.Empty; } }
+        { get { return (Items != null)           ? string.Join(" ", Items.Select(i => '"' + i + '"')):        string.Empty; } }
 
         public string FromAsArgument                  
         { get { return From              != null ? (string.Format("--{0}=\"{1}\" ", FROM                , From)):  string.Empty; } }
